@@ -1,0 +1,6 @@
+namespace GALREVAN.EmailService.Business
+{
+    public class EmailSettingResolver : IEmailSettingResolver
+    {
+    }
+}
