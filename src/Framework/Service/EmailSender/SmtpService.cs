@@ -27,7 +27,7 @@ namespace GALREVAN.Framework.Service.EmailSender
         {
          
            
-            string emailsender = "";
+            string senderName;
 
             // Missing credentials or host throw instead of returning false, because this check
             // runs before the try block.
@@ -49,17 +49,17 @@ namespace GALREVAN.Framework.Service.EmailSender
             // doubles as its own display name.
             if (!string.IsNullOrEmpty(emailSetting.Name))
             {
-                emailsender = emailSetting.Name;
+                senderName = emailSetting.Name;
             }
             else
             {
-                emailsender = sender;
+                senderName = sender;
             }
             
                 try
                 {
                     var message = new MimeMessage();
-                    message.From.Add(new MailboxAddress(emailsender, sender));
+                    message.From.Add(new MailboxAddress(senderName, sender));
 
                     // Add recipients
                     var toRecipients = recipients?.Split(",") ?? Array.Empty<string>();
