@@ -1,7 +1,6 @@
 using System;
 using System.Net.Mail;
 using System.Threading.Tasks;
-using MailKit.Net.Smtp;
 using MailKit.Security;
 using MimeKit;
 using GALREVAN.EmailService.Business;
